@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Inventory;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Users;
@@ -119,6 +118,8 @@ namespace Combat
         protected override void Start()
         {
             base.Start();
+            // Nothing else hands the player its target; the abilities read it in their Start.
+            enemy = controller.enemy;
             Log("enabled player");
             
             currentPrompt.gameObject.SetActive(false);

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Combat
+{
+    /// <summary>
+    /// Shows a fighter's combat sprite on this object's Image.
+    /// </summary>
+    public class Portrait : MonoBehaviour
+    {
+        public void SetPortratis(Sprite[] sprites)
+        {
+            GetComponent<Image>().sprite = sprites[0];
+        }
+    }
+}
