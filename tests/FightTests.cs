@@ -134,6 +134,7 @@ namespace Tests
             Run(10.1f);
             Tap("d", "a", "w");
             Assert.True(Marting.isDead);
+            Assert.True(Get<AudioSource>("VictoryJingle").isPlaying);
             Assert.True(Resources.Load<GameState>("GameState").Condition["MartingBeat"].condition);
             Run(2.8f);
             Assert.Null(GameObject.Find("AbilityUnlockPage"));

@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
     public class Slider : Component
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft }
         private float _value;
         public float minValue, maxValue = 1f;
         public Direction direction;
