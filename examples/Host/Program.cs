@@ -22,7 +22,8 @@ namespace Host
             Scenes.Start(args.Length > 0 ? args[0] : SceneLoader.MainLevel);
             var typed = new ConcurrentQueue<string>();
             new Thread(() => Read(typed)) { IsBackground = true }.Start();
-            string held = null, shown = null, scene = null;
+            string held = null, shown = null;
+            Func<string> describe = null;
             var release = 0f;
             var clock = Stopwatch.StartNew();
             for (var frame = 1; ; frame++)
@@ -47,10 +48,9 @@ namespace Host
                 }
                 Engine.Frame(FrameLength);
                 // A scene loaded at the end of this frame shows once its Start messages have run.
-                var loaded = SceneManager.GetActiveScene().name;
-                var screen = $"[{loaded}] {Scenes.Screen()}";
-                if (loaded == scene && screen != shown) Console.WriteLine(shown = screen);
-                scene = loaded;
+                var screen = $"[{SceneManager.GetActiveScene().name}] {Scenes.Screen()}";
+                if (Scenes.Screen == describe && screen != shown) Console.WriteLine(shown = screen);
+                describe = Scenes.Screen;
                 var ahead = frame * FrameLength * 1000 - clock.ElapsedMilliseconds;
                 if (ahead > 0) Thread.Sleep((int)ahead);
             }
