@@ -227,8 +227,8 @@ namespace UnityEngine
                 if (!inside.TryGetValue(box, out var within)) inside[box] = within = new HashSet<CharacterController>();
                 foreach (var mover in movers)
                 {
-                    if (box.Contains(mover.transform.position) == within.Contains(mover)) continue;
-                    var entered = !within.Contains(mover);
+                    var entered = box.Contains(mover.transform.position);
+                    if (entered == within.Contains(mover)) continue;
                     if (entered) within.Add(mover);
                     else within.Remove(mover);
                     foreach (var behaviour in box.gameObject.components.OfType<MonoBehaviour>().ToList())
