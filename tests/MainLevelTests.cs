@@ -64,17 +64,21 @@ namespace Tests
         }
 
         [Fact]
-        public void OnceBeatenMartingAnswersWithTheAfterGoalNodeOnlyOnce()
+        public void OnceBeatenMartingAnswersWithTheAfterGoalNodeOnlyOnceAndFinishesWhenItEnds()
         {
             Reload("MartingBeat");
             var output = new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
+            var finished = 0;
+            Kyl.GetComponent<MainCharacter>().interactionFinished = () => finished++;
             try
             {
                 Walk("d", 1.1f);
                 Tap("e");
+                Assert.Equal(0, finished);
                 Run(0.1f);
+                Assert.Equal(1, finished);
                 Walk("a", 0.4f);
                 Walk("d", 0.4f);
                 Tap("e");

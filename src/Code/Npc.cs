@@ -79,10 +79,12 @@ public class Npc : Actor, IInteractable
             // Cleared so each conversation runs once per scene load.
             dialogueStart = null;
         }
-        
-        // Runs whether or not a dialogue started; the player must leave and re-enter the trigger
-        // to interact again.
-        onFinishInteraction.Invoke();
+        else
+        {
+            // No dialogue to wait for; a started one calls back when it ends.
+            onFinishInteraction.Invoke();
+        }
+        // The player must leave and re-enter the trigger to interact again.
         canInteract = false;
     }
 

@@ -124,6 +124,12 @@ namespace Combat
             
             currentPrompt.gameObject.SetActive(false);
         }
+
+        private void OnDestroy()
+        {
+            // Actions stay enabled past their owner; this stops callbacks on a destroyed player.
+            _playerInputAction.CombatControls.Disable();
+        }
         #endregion
         #region Functionality
 

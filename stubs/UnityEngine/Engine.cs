@@ -196,7 +196,7 @@ namespace UnityEngine
             foreach (var component in go.components)
             {
                 component.destroyed = true;
-                if (component is MonoBehaviour behaviour) behaviours.Remove(behaviour);
+                if (component is MonoBehaviour behaviour && behaviours.Remove(behaviour) && behaviour.awoken) Send(behaviour, "OnDestroy");
             }
             foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
         }
