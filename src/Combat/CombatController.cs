@@ -64,9 +64,9 @@ namespace Combat
             // Each combatant needs its Actor before combat starts, since UseAbility plays
             // animations through it.
             var enemySprite = gameState.InstantiateEnemy(enemy.gameObject.transform);
-            enemyPortrait.SetPortratis(enemySprite.CombatSprites);
+            enemyPortrait.SetPortraits(enemySprite.CombatSprites);
             var playerSprite = gameState.InstantiatePlayer(player.gameObject.transform);
-            playerPortrait.SetPortratis(playerSprite.CombatSprites);
+            playerPortrait.SetPortraits(playerSprite.CombatSprites);
             enemy.Actor = enemySprite;
             player.Actor = playerSprite;
             SoundManager.LoadMixer();

@@ -8,7 +8,7 @@ namespace Combat
     /// </summary>
     public class Portrait : MonoBehaviour
     {
-        public void SetPortratis(Sprite[] sprites)
+        public void SetPortraits(Sprite[] sprites)
         {
             GetComponent<Image>().sprite = sprites[0];
         }
