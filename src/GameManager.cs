@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour
     //Questo metodo carica la scena del combattimento impostando un riferimento al nemico, è possibile estendere questo codice per creare più fights.
     public void StartFight(string cName) {
         // The prefab must live at Resources/Characters/<cName>; a missing one loads as null.
-        _gameState.CurenntEnemy = Resources.Load<GameObject>("Characters/" +cName);
+        _gameState.CurrentEnemy = Resources.Load<GameObject>("Characters/" +cName);
         sceneLoader.LoadFight(cName);
     }
 

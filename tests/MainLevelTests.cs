@@ -60,7 +60,7 @@ namespace Tests
             Tap("e");
             Run(0.1f);
             Assert.Equal("Combat_Marting", Scene);
-            Assert.Same(Resources.Load<GameObject>("Characters/Marting"), gameState.CurenntEnemy);
+            Assert.Same(Resources.Load<GameObject>("Characters/Marting"), gameState.CurrentEnemy);
         }
 
         [Fact]

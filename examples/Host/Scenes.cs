@@ -60,7 +60,7 @@ namespace Host
         public static void Start(string sceneName)
         {
             if (sceneName.StartsWith("Combat_"))
-                gameState.CurenntEnemy = Resources.Load<GameObject>("Characters/" + sceneName.Substring("Combat_".Length));
+                gameState.CurrentEnemy = Resources.Load<GameObject>("Characters/" + sceneName.Substring("Combat_".Length));
             Engine.LoadScene(sceneName);
         }
 

@@ -18,7 +18,7 @@ namespace Code
           [SerializeField] private GameObject bound2;
           [SerializeField] private GameObject bound3;
 
-          public GameObject CurenntEnemy
+          public GameObject CurrentEnemy
           {
                get => curenntEnemy;
                set => curenntEnemy = value;
