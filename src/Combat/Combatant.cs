@@ -94,7 +94,7 @@ namespace Combat
 
         [HideInInspector] public bool IsActiveTurn => isActiveTurn;
 
-        private bool _iscounterNotNull = false;
+        private bool _isHpBarNotNull = false;
         #endregion
         #region Events
         public delegate void FailedAbilityHandler();
@@ -125,7 +125,7 @@ namespace Combat
             if (hpBar != null)
             {
                 // Caches whether an HP bar exists so ChangeStat can skip it.
-                _iscounterNotNull = true;
+                _isHpBarNotNull = true;
                 hpBar.maxValue = MAXHP;
                 // The bar counts HP lost, not HP left: it starts empty, and after 3 damage it
                 // shows 3 of MAXHP.
@@ -165,7 +165,7 @@ namespace Combat
                         // shown.
                         value = Math.Clamp(value, 0, MAXHP - currentHP);
                         currentHP += value;
-                        if (_iscounterNotNull)
+                        if (_isHpBarNotNull)
                         {
                             // Healing lowers the lost-HP bar; a hit, being negative, raises it.
                             hpBar.value -= value;
@@ -178,7 +178,7 @@ namespace Combat
                         if (!Dodge())
                         {
                             currentHP += value;
-                            if (_iscounterNotNull)
+                            if (_isHpBarNotNull)
                             {
                                 hpBar.value -= value;
                             }
