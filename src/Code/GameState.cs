@@ -53,10 +53,7 @@ namespace Code
 
           public Actor InstantiateEnemy(Transform location)
           {
-               var a = Instantiate(curenntEnemy, location);
-               var scale = a.transform.localScale;
-               a.transform.localScale = scale;
-               return a.GetComponent<Actor>();
+               return Instantiate(curenntEnemy, location).GetComponent<Actor>();
           }
 
           /// <summary>
