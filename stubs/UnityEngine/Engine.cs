@@ -195,8 +195,8 @@ namespace UnityEngine
             go.transform.parent?.children.Remove(go.transform);
             foreach (var component in go.components)
             {
-                component.destroyed = true;
                 if (component is MonoBehaviour behaviour && behaviours.Remove(behaviour) && behaviour.awoken) Send(behaviour, "OnDestroy");
+                component.destroyed = true;
             }
             foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
         }
